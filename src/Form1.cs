@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
+using System.IO;
 
 
 namespace WMEmbed
@@ -29,7 +30,7 @@ namespace WMEmbed
 
             try
             {
-                img = new System.Drawing.Bitmap(Application.StartupPath + "\\logo.bmp");
+                img = new System.Drawing.Bitmap(Path.Combine(Application.StartupPath, "logo.bmp"));
                 // The bitmap is handed over by ref, but the embed writes into its pixels in place.
                 retVal = watermarkEmbed(ref img, idWM, strength);
 
@@ -37,7 +38,7 @@ namespace WMEmbed
                 {
                     // Written only when the embed reports zero. Read and "Set Personal Details"
                     // both load this file, so Write has to run first.
-                    img.Save(Application.StartupPath + "\\logoOut.bmp");
+                    img.Save(Path.Combine(Application.StartupPath, "logoOut.bmp"));
                 }
                 else
                 {
@@ -58,7 +59,7 @@ namespace WMEmbed
             int idWM = 0;
             try
             {
-                Bitmap img2 = new Bitmap(Application.StartupPath + "\\logoOut.bmp");
+                Bitmap img2 = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp"));
 
                 // Reads back the file produced by Write, so a round trip should report the same id
                 // that getIdWM returned.
@@ -129,14 +130,14 @@ namespace WMEmbed
             imageParams.ImageFormat = qmblcore.QMBL_IMAGE_FORMAT.QMBL_IMAGE_FORMAT_BGR_24;
             imageParams.ImageOrientation = qmblcore.QMBL_IMAGE_ORIENTATION.QMBL_IMAGE_ORIENTATION_TOP_BOTTOM;
         
-            // The buffer is unlocked before EmbedWMBMP24RGB uses Scan0.
-            img.UnlockBits(data);
-
             qmblcore.QMBL_WATERMARK_PARAMS wmParams = new qmblcore.QMBL_WATERMARK_PARAMS();
             wmParams.Id = idWM;
             wmParams.Strength = strength;
 
             retVal = _core.EmbedWMBMP24RGB(ref wmParams, ref imageParams);            
+
+            // The buffer is unlocked after EmbedWMBMP24RGB has written through Scan0.
+            img.UnlockBits(data);
 
             return retVal;
         }
@@ -191,11 +192,11 @@ namespace WMEmbed
         {
             try
             {
-                Bitmap img = new Bitmap(Application.StartupPath + "\\logoOut.bmp");
+                Bitmap img = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp"));
 
                 Graphics G = Graphics.FromImage(img);
 
-                Image photo_img = new Bitmap(Application.StartupPath + "\\photo.jpg");
+                Image photo_img = new Bitmap(Path.Combine(Application.StartupPath, "photo.jpg"));
                 // The photo is scaled to 70x106 px and drawn with its top-left corner at (850,
                 // 100). The logo must be at least 920 px wide and 206 px tall for the photo to fit
                 // inside it.
@@ -209,7 +210,7 @@ namespace WMEmbed
                 G.DrawString("LUCIA MARTA SOLER PRADO", new Font(System.Drawing.FontFamily.GenericSansSerif, 9, FontStyle.Bold), System.Drawing.Brushes.Black,
                 new Point(100, 200), format);
 
-                img.Save(Application.StartupPath + "\\Card.bmp");
+                img.Save(Path.Combine(Application.StartupPath, "Card.bmp"));
             }
             catch (Exception ex)
             {

@@ -8,7 +8,7 @@ namespace WMEmbed
     /// Console reader for the mark. Only "-r &lt;path&gt;" is recognised; any other argument is
     /// ignored.
     /// </summary>
-    class Program
+    public class Program
     {
         private static string test = "";
         static void Main(string[] args)
@@ -35,8 +35,7 @@ namespace WMEmbed
                     }
                     catch (Exception e)
                     {
-                        // The message has no placeholder, so e.Message is never shown.
-                        Console.WriteLine("Error. Ruta invalida.", e.Message);
+                        Console.WriteLine("Error. Ruta invalida. {0}", e.Message);
                     }
                 }                
             }
@@ -132,15 +131,14 @@ namespace WMEmbed
             imageParams.ImageFormat = qmblcore.QMBL_IMAGE_FORMAT.QMBL_IMAGE_FORMAT_BGR_24;
             imageParams.ImageOrientation = qmblcore.QMBL_IMAGE_ORIENTATION.QMBL_IMAGE_ORIENTATION_TOP_BOTTOM;
 
-            // Unlocking happens before the embed call, so the library writes through Scan0 after
-            // the lock is released.
-            img.UnlockBits(data);
-
             qmblcore.QMBL_WATERMARK_PARAMS wmParams = new qmblcore.QMBL_WATERMARK_PARAMS();
             wmParams.Id = idWM;
             wmParams.Strength = strength;
 
             retVal = core.EmbedWMBMP24RGB(ref wmParams, ref imageParams);
+
+            // Unlocked only once the library has written through Scan0.
+            img.UnlockBits(data);
 
             return retVal;
         }
