@@ -13,7 +13,7 @@ namespace WMEmbed.Tests
     public class ProgramTests
     {
         // A 24bpp picture with gradients, so that the mark is not read off a flat image.
-        internal static Bitmap Picture()
+        private static Bitmap Picture()
         {
             Bitmap img = new Bitmap(320, 240, PixelFormat.Format24bppRgb);
             for (int y = 0; y < img.Height; y++)

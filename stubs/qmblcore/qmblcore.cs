@@ -112,10 +112,14 @@ namespace qmblcore
             {
                 int r = k / cols, c = k % cols, n = 0;
                 double around = 0;
-                if (r > 0) { around += means[k - cols]; n++; }
-                if (r < rows - 1) { around += means[k + cols]; n++; }
-                if (c > 0) { around += means[k - 1]; n++; }
-                if (c < cols - 1) { around += means[k + 1]; n++; }
+                foreach (int j in new[] { r > 0 ? k - cols : -1, r < rows - 1 ? k + cols : -1, c > 0 ? k - 1 : -1, c < cols - 1 ? k + 1 : -1 })
+                {
+                    if (j >= 0)
+                    {
+                        around += means[j];
+                        n++;
+                    }
+                }
                 sums[k % Bits] += Sign(k) * (means[k] - around / n);
                 counts[k % Bits]++;
             }
