@@ -47,9 +47,11 @@ namespace WMEmbed
             }
             catch (Exception ex)
             {
-                // Errors go to the console, which a Windows Forms app usually does not show, so a
-                // missing logo.bmp fails with nothing visible.
-                Console.WriteLine("Error Input File. " + ex.Message);
+                MessageBox.Show("Error Input File. " + ex.Message);
+            }
+            finally
+            {
+                img?.Dispose();
             }
 
         }
@@ -59,23 +61,24 @@ namespace WMEmbed
             int idWM = 0;
             try
             {
-                Bitmap img2 = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp"));
-
-                // Reads back the file produced by Write, so a round trip should report the same id
-                // that getIdWM returned.
-                int resultWM = watermarkRead(img2, ref idWM);
-                if (resultWM == 0)
+                using (Bitmap img2 = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp")))
                 {
-                    MessageBox.Show("Marca encontrada. Watermark ID = " + idWM);
-                }
-                else
-                {
-                    MessageBox.Show("Error. Marca no encontrada.");
+                    // Reads back the file produced by Write, so a round trip should report the same id
+                    // that getIdWM returned.
+                    int resultWM = watermarkRead(img2, ref idWM);
+                    if (resultWM == 0)
+                    {
+                        MessageBox.Show("Marca encontrada. Watermark ID = " + idWM);
+                    }
+                    else
+                    {
+                        MessageBox.Show("Error. Marca no encontrada.");
+                    }
                 }
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error File. " + ex.Message);
+                MessageBox.Show("Error File. " + ex.Message);
             }
         }
 
@@ -192,29 +195,31 @@ namespace WMEmbed
         {
             try
             {
-                Bitmap img = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp"));
-
-                Graphics G = Graphics.FromImage(img);
-
-                Image photo_img = new Bitmap(Path.Combine(Application.StartupPath, "photo.jpg"));
+                using (Bitmap img = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp")))
+                using (Graphics G = Graphics.FromImage(img))
+                using (Image photo_img = new Bitmap(Path.Combine(Application.StartupPath, "photo.jpg")))
                 // The photo is scaled to 70x106 px and drawn with its top-left corner at (850,
                 // 100). The logo must be at least 920 px wide and 206 px tall for the photo to fit
                 // inside it.
-                Bitmap photo = new Bitmap(photo_img, new Size(70,106));
+                using (Bitmap photo = new Bitmap(photo_img, new Size(70,106)))
+                {
+                    G.DrawImage(photo, /*x,y*/ 850, 100);
 
-                G.DrawImage(photo, /*x,y*/ 850, 100);
+                    using (StringFormat format = new StringFormat())
+                    using (Font font = new Font(System.Drawing.FontFamily.GenericSansSerif, 9, FontStyle.Bold))
+                    {
+                        format.Alignment = StringAlignment.Near;
 
-                StringFormat format = new StringFormat();
-                format.Alignment = StringAlignment.Near;
+                        G.DrawString("LUCIA MARTA SOLER PRADO", font, System.Drawing.Brushes.Black,
+                        new Point(100, 200), format);
+                    }
 
-                G.DrawString("LUCIA MARTA SOLER PRADO", new Font(System.Drawing.FontFamily.GenericSansSerif, 9, FontStyle.Bold), System.Drawing.Brushes.Black,
-                new Point(100, 200), format);
-
-                img.Save(Path.Combine(Application.StartupPath, "Card.bmp"));
+                    img.Save(Path.Combine(Application.StartupPath, "Card.bmp"));
+                }
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Set personal details Error. " + ex.Message);
+                MessageBox.Show("Set personal details Error. " + ex.Message);
             }
         }
     }
