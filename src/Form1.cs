@@ -61,11 +61,11 @@ namespace WMEmbed
             int idWM = 0;
             try
             {
-                using (Bitmap img2 = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp")))
+                using (Bitmap img = new Bitmap(Path.Combine(Application.StartupPath, "logoOut.bmp")))
                 {
                     // Reads back the file produced by Write, so a round trip should report the same id
                     // that getIdWM returned.
-                    int resultWM = watermarkRead(img2, ref idWM);
+                    int resultWM = watermarkRead(img, ref idWM);
                     if (resultWM == 0)
                     {
                         MessageBox.Show("Marca encontrada. Watermark ID = " + idWM);
