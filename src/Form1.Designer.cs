@@ -30,7 +30,7 @@ namespace WMEmbed
         {
             this.btnWrite = new System.Windows.Forms.Button();
             this.btnRead = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnSetPersonalDetails = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // btnWrite
@@ -53,22 +53,22 @@ namespace WMEmbed
             this.btnRead.UseVisualStyleBackColor = true;
             this.btnRead.Click += new System.EventHandler(this.btnRead_Click);
             // 
-            // button1
+            // btnSetPersonalDetails
             // 
-            this.button1.Location = new System.Drawing.Point(40, 145);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(81, 62);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "Set  Personal Details";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnSetPersonalDetails.Location = new System.Drawing.Point(40, 145);
+            this.btnSetPersonalDetails.Name = "btnSetPersonalDetails";
+            this.btnSetPersonalDetails.Size = new System.Drawing.Size(81, 62);
+            this.btnSetPersonalDetails.TabIndex = 2;
+            this.btnSetPersonalDetails.Text = "Set  Personal Details";
+            this.btnSetPersonalDetails.UseVisualStyleBackColor = true;
+            this.btnSetPersonalDetails.Click += new System.EventHandler(this.btnSetPersonalDetails_Click);
             // 
             // Form1
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(292, 219);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnSetPersonalDetails);
             this.Controls.Add(this.btnRead);
             this.Controls.Add(this.btnWrite);
             this.Name = "Form1";
@@ -81,6 +81,6 @@ namespace WMEmbed
 
         private System.Windows.Forms.Button btnWrite;
         private System.Windows.Forms.Button btnRead;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnSetPersonalDetails;
     }
 }

@@ -191,7 +191,7 @@ namespace WMEmbed
         /// Composes the card on top of the marked logo. Drawing the photo and text over it changes
         /// pixels, which may affect whether the mark can still be read from Card.bmp.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void btnSetPersonalDetails_Click(object sender, EventArgs e)
         {
             try
             {

@@ -78,7 +78,7 @@ namespace WMEmbed.Tests
             WriteLogoOut(form, 199);
             File.Delete(Beside("Card.bmp"));
             form.Show();
-            ((Button)form.Controls["button1"]).PerformClick();
+            ((Button)form.Controls["btnSetPersonalDetails"]).PerformClick();
             form.Close();
 
             Bitmap card = new Bitmap(Beside("Card.bmp"));
